@@ -1,0 +1,6 @@
+public class Plataform : Mover {
+    public bool spiked;
+    // A new platform holds no pickup yet.
+    public bool empty = true;
+    public bool hit;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ScoreCounter : MonoBehaviour {
+    public void Activate() {
+        enabled = true;
+    }
+
+    public void Deactivate() {
+        enabled = false;
+    }
+}

@@ -1,0 +1,2 @@
+public class Walls : Mover {
+}
