@@ -623,7 +623,7 @@ public class GameManager : MonoBehaviour {
 
         // All three records are sent on every call, not just the current mode's. A mode never
         // played reports 0.
-        Social.ReportScore(recorde, "YOUR_LEADERBOARD_ID_NORMAL", (bool success) => {
+        Social.ReportScore(recorde, GPGSIds.leaderboard__normal, (bool success) => {
             if (success) {
 
             } else {
@@ -631,7 +631,7 @@ public class GameManager : MonoBehaviour {
             }
         });
 
-        Social.ReportScore(hardRecorde, "YOUR_LEADERBOARD_ID_HARD", (bool success) => {
+        Social.ReportScore(hardRecorde, GPGSIds.leaderboard__hard, (bool success) => {
             if (success) {
 
             } else {
@@ -639,7 +639,7 @@ public class GameManager : MonoBehaviour {
             }
         });
 
-        Social.ReportScore(xHardRecorde, "YOUR_LEADERBOARD_ID_HARDCORE", (bool success) => {
+        Social.ReportScore(xHardRecorde, GPGSIds.leaderboard__extra_hard, (bool success) => {
             if (success) {
 
             } else {
