@@ -175,12 +175,14 @@ namespace UnityEngine {
 
         public static void Frame(float seconds) {
             Time.deltaTime = seconds * Time.timeScale;
+            // A coroutine started during this frame's Update waits for the next frame.
+            Coroutine[] started = coroutines.ToArray();
             foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>()) {
                 if (behaviour.enabled) {
                     Send(behaviour, "Update");
                 }
             }
-            foreach (Coroutine coroutine in coroutines.ToArray()) {
+            foreach (Coroutine coroutine in started) {
                 if (coroutines.Contains(coroutine)) {
                     coroutine.waitLeft -= coroutine.realtime ? seconds : Time.deltaTime;
                     if (coroutine.waitLeft <= 0) {

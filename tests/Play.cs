@@ -33,8 +33,4 @@ public static class Play {
             Assert.Contains(line, screen);
         }
     }
-
-    public static bool Banner() {
-        return StartAppWrapper.checkIfBannerExists(StartAppWrapper.BannerPosition.BOTTOM);
-    }
 }

@@ -25,9 +25,8 @@ public class RunTests {
         Assert.True(scene.game.audio[1].isPlaying);
         Assert.Contains(scene.game.audio[1].clip, scene.game.musics);
         Assert.Equal(1, ball.speed);
-        Assert.False(Play.Banner());
         scene.Run("wait 0.9");
-        scene.Shows("menu: InGame", "InGame/ScorePanel/ScoreText: \"0000\"", "InGame/LifePanel/LifeText: \"x 03\"", "ball: hidden");
+        scene.Shows("banner: none", "menu: InGame", "InGame/ScorePanel/ScoreText: \"0000\"", "InGame/LifePanel/LifeText: \"x 03\"", "ball: hidden");
         scene.Run("wait 0.1");
         scene.Shows("ball: at (-1, -2.4)", "score counter: at y -2.4, on", "time scale: 1", "InGame/PowersPanel: hidden");
     }
