@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text;
 using StartApp;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -132,7 +131,8 @@ public class Scene {
 
     // Runs the given seconds of frames at 60 a second.
     public void Wait(float seconds) {
-        for (int i = 0; i < Math.Round(seconds * 60); i++) {
+        double frames = Math.Round(seconds * 60);
+        for (int i = 0; i < frames; i++) {
             EngineLoop.Frame(1f / 60);
         }
     }

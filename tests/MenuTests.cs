@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using GooglePlayGames;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using Xunit;
 

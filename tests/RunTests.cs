@@ -1,7 +1,6 @@
 using System.Linq;
 using StartApp;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
