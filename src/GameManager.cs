@@ -262,7 +262,7 @@ public class GameManager : MonoBehaviour {
         Mask hard = menus[0].transform.FindChild("DificultyPanel").FindChild("HardDificulty").GetComponent<Mask>();
         Mask hardcore = menus[0].transform.FindChild("DificultyPanel").FindChild("HardcoreDificulty").GetComponent<Mask>();
         RawImage normalGlow = menus[0].transform.FindChild("DificultyPanel").FindChild("NormalGlow").GetComponent<RawImage>();
-        RawImage normalHard = menus[0].transform.FindChild("DificultyPanel").FindChild("HardGlow").GetComponent<RawImage>();
+        RawImage hardGlow = menus[0].transform.FindChild("DificultyPanel").FindChild("HardGlow").GetComponent<RawImage>();
         RawImage hardcoreGlow = menus[0].transform.FindChild("DificultyPanel").FindChild("HCGlow").GetComponent<RawImage>();
 
         switch (dificuldade) {
@@ -270,7 +270,7 @@ public class GameManager : MonoBehaviour {
                 // The final true makes the glow fades run even while the game is paused. A
                 // difficulty outside 0 to 2 leaves the panel unchanged.
                 normalGlow.CrossFadeAlpha(1, 0.2f, true);
-                normalHard.CrossFadeAlpha(0, 0.2f, true);
+                hardGlow.CrossFadeAlpha(0, 0.2f, true);
                 hardcoreGlow.CrossFadeAlpha(0, 0.2f, true);
                 normal.showMaskGraphic = true;
                 hard.showMaskGraphic = false;
@@ -278,7 +278,7 @@ public class GameManager : MonoBehaviour {
                 break;
             case 1:     // dificil
                 normalGlow.CrossFadeAlpha(0, 0.2f, true);
-                normalHard.CrossFadeAlpha(1, 0.2f, true);
+                hardGlow.CrossFadeAlpha(1, 0.2f, true);
                 hardcoreGlow.CrossFadeAlpha(0, 0.2f, true);            
                 normal.showMaskGraphic = false;
                 hard.showMaskGraphic = true;
@@ -286,7 +286,7 @@ public class GameManager : MonoBehaviour {
                 break;
             case 2:     // hardcore
                 normalGlow.CrossFadeAlpha(0, 0.2f, true);
-                normalHard.CrossFadeAlpha(0, 0.2f, true);
+                hardGlow.CrossFadeAlpha(0, 0.2f, true);
                 hardcoreGlow.CrossFadeAlpha(1, 0.2f, true);
                 normal.showMaskGraphic = false;
                 hard.showMaskGraphic = false;
