@@ -395,7 +395,7 @@ public class GameManager : MonoBehaviour {
         // apply. A gain needs p, since the effect is parented to it and scaled by it.
         if (lives < 6 || life < 0) {
             if (life > 0) {
-                GameObject fx = (GameObject)Instantiate(fxParticles[3], new Vector3(player.transform.position.x, player.transform.position.y + 0.65f, 1.5f), Quaternion.Euler(-90, 0, 0), p);
+                GameObject fx = Instantiate(fxParticles[3], new Vector3(player.transform.position.x, player.transform.position.y + 0.65f, 1.5f), Quaternion.Euler(-90, 0, 0), p);
                 // The effect is parented to p, so the prefab scale is divided by the parent's to
                 // keep its world size. For example, a prefab scale of 1 under a parent of 2
                 // becomes 0.5.
@@ -434,7 +434,7 @@ public class GameManager : MonoBehaviour {
         PauseGame();
 
         if (type == 0) {
-            GameObject fx = (GameObject)Instantiate(fxParticles[0], new Vector3(player.transform.position.x, player.transform.position.y + 0.65f, 1.5f), Quaternion.identity);
+            GameObject fx = Instantiate(fxParticles[0], new Vector3(player.transform.position.x, player.transform.position.y + 0.65f, 1.5f), Quaternion.identity);
             fx.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
         }
 
@@ -448,7 +448,7 @@ public class GameManager : MonoBehaviour {
             if (-5.5 < plataforms[i].transform.position.y) {                                    // verifica se esta na tela
                 if (plataforms[i].transform.position.y < 0 && !plataforms[i].spiked && !plataforms[i].hit) {  // verifica se valido (abaixo do meio da tela e sem spike)
                     // spawnar particula fx
-                    GameObject fx = (GameObject)Instantiate(fxParticles[1], 
+                    GameObject fx = Instantiate(fxParticles[1], 
                         new Vector3(plataforms[i].transform.position.x, plataforms[i].transform.position.y + 0.4f, 1.5f), 
                         Quaternion.identity, plataforms[i].transform);
 
@@ -498,7 +498,7 @@ public class GameManager : MonoBehaviour {
                 // verifica se tem spikes
                 if (!plataforms[i].spiked && plataforms[i].empty) {
                     // cria o astro
-                    astro = (GameObject)Instantiate(pickUps[type],
+                    astro = Instantiate(pickUps[type],
                         new Vector3(plataforms[i].transform.position.x,
                         plataforms[i].transform.position.y + 0.24999997f,
                         1.5f), Quaternion.identity, plataforms[i].transform);
@@ -528,7 +528,7 @@ public class GameManager : MonoBehaviour {
     public void GameOver() {
         player.SetActive(false);
 
-        GameObject fx = (GameObject)Instantiate(fxParticles[2], new Vector3(player.transform.position.x, player.transform.position.y + 0.65f, 1.5f), Quaternion.identity);
+        GameObject fx = Instantiate(fxParticles[2], new Vector3(player.transform.position.x, player.transform.position.y + 0.65f, 1.5f), Quaternion.identity);
         fx.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
 
         PauseGame();
@@ -581,7 +581,7 @@ public class GameManager : MonoBehaviour {
     }
 
     public void AddCoins(int c, Transform p = null) {
-        GameObject fx = (GameObject)Instantiate(fxParticles[4], new Vector3(player.transform.position.x, player.transform.position.y + 0.65f, 1.5f), Quaternion.Euler(-90,0,0), p);
+        GameObject fx = Instantiate(fxParticles[4], new Vector3(player.transform.position.x, player.transform.position.y + 0.65f, 1.5f), Quaternion.Euler(-90,0,0), p);
         float newX = fx.transform.localScale.x / p.localScale.x;
         float newY = fx.transform.localScale.y / p.localScale.y;
         float newZ = fx.transform.localScale.z / p.localScale.z;

@@ -15,14 +15,14 @@ namespace UnityEngine {
         public string name;
 
         // Copies the object's name, active state and scale; the prefabs here are bare objects.
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent = null) {
-            GameObject source = (GameObject)original;
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object {
+            GameObject source = original as GameObject;
             GameObject clone = new GameObject(source.name + "(Clone)");
             clone.SetActive(source.activeSelf);
             clone.transform.parent = parent;
             clone.transform.position = position;
             clone.transform.localScale = source.transform.localScale;
-            return clone;
+            return clone as T;
         }
 
         public static T FindObjectOfType<T>() where T : Object {
