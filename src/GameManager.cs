@@ -541,7 +541,7 @@ public class GameManager : MonoBehaviour {
             gameOverUI = true;
         }
 
-        scoreCounter.gameObject.SetActive(false);
+        scoreCounter.SetActive(false);
 
         // The score is copied to gameScore before it is cleared, because SetRecord compares
         // gameScore against the stored record for the current difficulty.

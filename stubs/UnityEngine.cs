@@ -40,7 +40,6 @@ namespace UnityEngine {
 
         public Transform transform { get; private set; }
         public bool activeSelf { get; private set; } = true;
-        public GameObject gameObject { get { return this; } }
 
         internal bool activeInHierarchy {
             get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
